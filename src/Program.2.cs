@@ -619,56 +619,56 @@ namespace Export_System_Information
             //Adjust 16550 Driver's registry
             if (SlotS[0].IndexOf("015") == 1 || SlotS[0].IndexOf("018") == 1)
             {
-                if (FormMain.GetReg(@"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSA1\DLL", 128).IndexOf("16550") < 0)
+                if (FormMain.GetReg(@"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSA1\Dll", 128).IndexOf("16550") < 0)
                 {
                     flag++;
                 }
             }
             if (SlotS[1].IndexOf("015") == 1 || SlotS[1].IndexOf("018") == 1)
             {
-                if (FormMain.GetReg(@"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSA5\DLL", 128).IndexOf("16550") < 0)
+                if (FormMain.GetReg(@"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSA5\Dll", 128).IndexOf("16550") < 0)
                 {
                     flag++;
                 }
             }
             if (SlotS[2].IndexOf("015") == 1 || SlotS[2].IndexOf("018") == 1)
             {
-                if (FormMain.GetReg(@"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSB1\DLL", 128).IndexOf("16550") < 0)
+                if (FormMain.GetReg(@"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSB1\Dll", 128).IndexOf("16550") < 0)
                 {
                     flag++;
                 }
             }
             if (SlotS[3].IndexOf("015") == 1 || SlotS[3].IndexOf("018") == 1)
             {
-                if (FormMain.GetReg(@"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSB5\DLL", 128).IndexOf("16550") < 0)
+                if (FormMain.GetReg(@"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSB5\Dll", 128).IndexOf("16550") < 0)
                 {
                     flag++;
                 }
             }
             if (SlotS[4].IndexOf("015") == 1 || SlotS[4].IndexOf("018") == 1)
             {
-                if (FormMain.GetReg(@"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSC1\DLL", 128).IndexOf("16550") < 0)
+                if (FormMain.GetReg(@"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSC1\Dll", 128).IndexOf("16550") < 0)
                 {
                     flag++;
                 }
             }
             if (SlotS[5].IndexOf("015") == 1 || SlotS[5].IndexOf("018") == 1)
             {
-                if (FormMain.GetReg(@"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSC5\DLL", 128).IndexOf("16550") < 0)
+                if (FormMain.GetReg(@"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSC5\Dll", 128).IndexOf("16550") < 0)
                 {
                     flag++;
                 }
             }
             if (SlotS[6].IndexOf("015") == 1 || SlotS[6].IndexOf("018") == 1)
             {
-                if (FormMain.GetReg(@"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSD1\DLL", 128).IndexOf("16550") < 0)
+                if (FormMain.GetReg(@"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSD1\Dll", 128).IndexOf("16550") < 0)
                 {
                     flag++;
                 }
             }
             if (SlotS[7].IndexOf("015") == 1 || SlotS[7].IndexOf("018") == 1)
             {
-                if (FormMain.GetReg(@"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSD5\DLL", 128).IndexOf("16550") < 0)
+                if (FormMain.GetReg(@"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSD5\Dll", 128).IndexOf("16550") < 0)
                 {
                     flag++;
                 }

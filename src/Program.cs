@@ -710,14 +710,14 @@ namespace Export_System_Information
                     continue;
                 }
             }
-            string[] sBuiltOut = { @"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSA1\DLL",
-                                    @"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSA5\DLL",
-                                    @"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSB1\DLL",
-                                    @"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSB5\DLL",
-                                    @"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSC1\DLL",
-                                    @"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSC5\DLL",
-                                    @"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSD1\DLL",
-                                    @"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSD5\DLL"
+            string[] sBuiltOut = { @"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSA1\Dll",
+                                    @"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSA5\Dll",
+                                    @"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSB1\Dll",
+                                    @"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSB5\Dll",
+                                    @"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSC1\Dll",
+                                    @"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSC5\Dll",
+                                    @"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSD1\Dll",
+                                    @"HKEY_LOCAL_MACHINE\Drivers\BuiltOut\MSD5\Dll"
                                   };//sBuiltOut[], U can realize it by doing math.
 
             for (i = 0; i < 8; i++)
