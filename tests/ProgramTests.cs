@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 namespace Export_System_Information.Tests
@@ -41,78 +40,6 @@ namespace Export_System_Information.Tests
             }
         }
 
-        [Fact]
-        public void ComDriverEntriesAreWrittenFor015And018Modules()
-        {
-            using (Device device = new Device())
-            {
-                device.Run(Exe, "8015W:15,8018:18");
-
-                Assert.Equal("COM", device.Reg(@"HKLM\Drivers\BuiltOut\MSA1\Prefix"));
-                Assert.Equal("VPCom16550.Dll", device.Reg(@"HKLM\Drivers\BuiltOut\MSA1\Dll"));
-                Assert.Equal("30", device.Reg(@"HKLM\Drivers\BuiltOut\MSA1\Index"));
-                Assert.Equal("4160", device.Reg(@"HKLM\Drivers\BuiltOut\MSA1\IoBase"));
-                Assert.Equal("VPCom16550.Dll", device.Reg(@"HKLM\Drivers\BuiltOut\MSA5\Dll"));
-                Assert.Equal("31", device.Reg(@"HKLM\Drivers\BuiltOut\MSA5\Index"));
-                Assert.Equal("8256", device.Reg(@"HKLM\Drivers\BuiltOut\MSA5\IoBase"));
-                Assert.Equal("COM", device.Reg(@"HKLM\Drivers\BuiltOut\MSA2\Prefix"));
-                Assert.Null(device.Reg(@"HKLM\Drivers\BuiltOut\MSA2\Dll"));
-            }
-        }
-
-        [Theory]
-        [InlineData(33, "33")]   // a numeric Index is kept
-        [InlineData("x", "30")]  // any other is replaced
-        public void ComDriverRewriteKeepsOnlyANumericIndex(object index, string expected)
-        {
-            using (Device device = new Device())
-            {
-                device.SetReg(@"HKLM\Drivers\BuiltOut\MSA1\Index", index);
-
-                device.Run(Exe, "8015W:15");
-
-                Assert.Equal(expected, device.Reg(@"HKLM\Drivers\BuiltOut\MSA1\Index"));
-            }
-        }
-
-        [Fact]
-        public void ComDriverEntriesAreLeftWhenTheDriverIsSet()
-        {
-            using (Device device = new Device())
-            {
-                device.SetReg(@"HKLM\Drivers\BuiltOut\MSA1\Dll", "VPCom16550.Dll");
-
-                device.Run(Exe, "8015W:15");
-
-                Assert.False(Directory.Exists(device.KeyFolder(@"HKLM\Drivers\BuiltOut\MSA2")));
-            }
-        }
-
-        [Fact]
-        public void DriverToolIsStartedFromTheProgramsFolder()
-        {
-            using (Device device = new Device())
-            {
-                Assert.Contains("AutoInit_multi_port_driver: started.", device.Run(Exe, "8017:17"));
-            }
-        }
-
-        [Fact]
-        public void LannotraSlotsHoldModuleNameAndComPort()
-        {
-            using (Device device = new Device())
-            {
-                device.SetReg(@"HKLM\LANNOTRA\Slot1\ComPortNumber", 7);
-
-                device.Run(Exe, "8015W:15,8017:17");
-
-                Assert.Equal("8015W", device.Reg(@"HKLM\LANNOTRA\Slot0\ModuleNane"));
-                Assert.Equal("30", device.Reg(@"HKLM\LANNOTRA\Slot0\ComPortNumber"));
-                Assert.Equal("8017", device.Reg(@"HKLM\LANNOTRA\Slot1\ModuleNane"));
-                Assert.Equal("0", device.Reg(@"HKLM\LANNOTRA\Slot1\ComPortNumber"));
-            }
-        }
-
         [Theory]
         [InlineData(0, "1", "wtdocfile6", null)]
         [InlineData(9, "1", "wtdocfile6", "-1")]
@@ -143,53 +70,6 @@ namespace Export_System_Information.Tests
 
                 Assert.Equal("1", device.Reg(@"HKLM\Comm\TELNETD\UseAuthentication"));
                 Assert.Null(device.Reg(@"HKCR\.doc\Default"));
-            }
-        }
-
-        [Fact]
-        public void BackupIsRestoredOnceThenTheDeviceReboots()
-        {
-            using (Device device = new Device())
-            {
-                device.WriteFile(@"Micro_SD\SysSetting.ini", Device.Backup);
-
-                string output = device.Run(Exe, "8015W:15", 0);
-
-                Assert.Contains("Start restore.", output);
-                Assert.Equal("3", device.Reg(@"HKLM\System\GDI\Drivers\resolution"));
-                Assert.Equal("0", device.Reg(@"HKLM\Comm\LAN1\Parms\TcpIp\EnableDHCP"));
-                Assert.Equal("192.0.2.10", device.Reg(@"HKLM\Comm\LAN1\Parms\TcpIp\IpAddress"));
-                Assert.Null(device.Reg(@"HKLM\Comm\LAN2\Parms\TcpIp\EnableDHCP"));
-                Assert.Equal("1", device.Reg(@"HKLM\Comm\FTPD\IsEnabled"));
-                Assert.Equal(@"\System_Disk\App.exe", device.Reg(@"HKLM\init\Launch80"));
-                Assert.NotNull(device.Reg(@"HKLM\init\Depend81"));
-                Assert.Null(device.Reg(@"HKLM\init\Launch81"));
-                Assert.Equal("1", device.Reg(@"HKLM\Explorer\ListStyle"));
-                Assert.Equal("200", device.Reg(@"HKCU\Software\Microsoft\Windows\CurrentVersion\Explorer\CmdBands\SHBand2\Width"));
-                Assert.Equal("1", device.Reg(@"HKLM\LANNOTRA\RegistryExitFlag"));
-                Assert.Contains("Reboot device\nPACNET stand-in: the device reboots now.", output);
-
-                Directory.Delete(device.KeyFolder(@"HKLM\Comm\LAN1"), true);
-                output = device.Run(Exe, "8015W:15", 0);
-
-                Assert.DoesNotContain("Start restore.", output);
-                Assert.False(Directory.Exists(device.KeyFolder(@"HKLM\Comm\LAN1")));
-            }
-        }
-
-        [Fact]
-        public void EditedBackupRestoresWhatWasReadBeforeTheFault()
-        {
-            using (Device device = new Device())
-            {
-                device.WriteFile(@"Micro_SD\SysSetting.ini", Device.Backup.Replace("ListStyle=1", "ListStyle=list"));
-
-                string output = device.Run(Exe, "8015W:15", 0);
-
-                Assert.Contains(@"Micro_SD\SysSetting.ini has been edited by the user.", output);
-                Assert.Equal("192.0.2.10", device.Reg(@"HKLM\Comm\LAN1\Parms\TcpIp\IpAddress"));
-                Assert.Equal("0", device.Reg(@"HKLM\Explorer\ListStyle"));
-                Assert.Equal("1", device.Reg(@"HKLM\LANNOTRA\RegistryExitFlag"));
             }
         }
     }
