@@ -11,14 +11,10 @@ unsigned int GetModuleFileName(void *hModule, char *lpFileName, int nSize)
     char path[PATH_MAX];
     char *p;
     size_t n;
-    FILE *f = fopen("/proc/self/cmdline", "r");
+    FILE *f;
 
-    if (f == NULL || nSize <= 0)
-    {
-        if (f != NULL)
-            fclose(f);
+    if (nSize <= 0 || (f = fopen("/proc/self/cmdline", "r")) == NULL)
         return 0;
-    }
     n = fread(args, 1, sizeof(args) - 1, f);
     fclose(f);
     args[n] = '\0';
