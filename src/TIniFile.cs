@@ -130,7 +130,8 @@ namespace Export_System_Information
             {
                 return -1;
             }
-            for (int i = s + 1; i < SectionEnd(lines, s); i++)
+            int end = SectionEnd(lines, s);
+            for (int i = s + 1; i < end; i++)
             {
                 int n = lines[i].IndexOf('=');
                 if (n >= 0 && string.Equals(lines[i].Substring(0, n).Trim(), Ident, StringComparison.OrdinalIgnoreCase))
