@@ -32,6 +32,16 @@ namespace PACNET
             return create ? Root(KeyName).CreateSubKey(subKeyName) : Root(KeyName).OpenSubKey(subKeyName);
         }
 
+        // The value of the name, null when the key or the value is missing.
+        private static object Read(string KeyName)
+        {
+            string valueName;
+            using (RegistryKey key = Open(KeyName, false, out valueName))
+            {
+                return key == null ? null : key.GetValue(valueName);
+            }
+        }
+
         public static bool RegKeyExist(string KeyName)
         {
             string valueName;
@@ -46,12 +56,8 @@ namespace PACNET
         /// </summary>
         public static uint RegGetDWORD(string KeyName)
         {
-            string valueName;
-            using (RegistryKey key = Open(KeyName, false, out valueName))
-            {
-                object value = key == null ? null : key.GetValue(valueName);
-                return value is int ? unchecked((uint)(int)value) : 0;
-            }
+            object value = Read(KeyName);
+            return value is int ? unchecked((uint)(int)value) : 0;
         }
 
         /// <summary>
@@ -60,25 +66,21 @@ namespace PACNET
         /// </summary>
         public static unsafe void RegGetString(string KeyName, string lpData, uint dwLength)
         {
-            string valueName;
-            using (RegistryKey key = Open(KeyName, false, out valueName))
+            object value = Read(KeyName);
+            int size = (int)Math.Min(lpData.Length, dwLength / sizeof(char));
+            if (value == null || size == 0)
             {
-                object value = key == null ? null : key.GetValue(valueName);
-                int size = (int)Math.Min(lpData.Length, dwLength / sizeof(char));
-                if (value == null || size == 0)
+                return;
+            }
+            string text = value.ToString();
+            int n = Math.Min(text.Length, size - 1);
+            fixed (char* p = lpData)
+            {
+                for (int i = 0; i < n; i++)
                 {
-                    return;
+                    p[i] = text[i];
                 }
-                string text = value.ToString();
-                int n = Math.Min(text.Length, size - 1);
-                fixed (char* p = lpData)
-                {
-                    for (int i = 0; i < n; i++)
-                    {
-                        p[i] = text[i];
-                    }
-                    p[n] = '\0';
-                }
+                p[n] = '\0';
             }
         }
 
