@@ -135,11 +135,12 @@ TotalComPort=0
         public void SetReg(string name, object data)
         {
             int n = name.LastIndexOf('\\');
-            XElement values = Values(name.Substring(0, n));
-            values.Elements().Where(v => (string)v.Attribute("name") == name.Substring(n + 1)).Remove();
-            values.Add(new XElement("value", new XAttribute("name", name.Substring(n + 1)), new XAttribute("type", data is int ? "int" : "string"), data));
-            Directory.CreateDirectory(KeyFolder(name.Substring(0, n)));
-            File.WriteAllText(Path.Combine(KeyFolder(name.Substring(0, n)), "values.xml"), values.ToString());
+            string key = name.Substring(0, n), valueName = name.Substring(n + 1);
+            XElement values = Values(key);
+            values.Elements().Where(v => (string)v.Attribute("name") == valueName).Remove();
+            values.Add(new XElement("value", new XAttribute("name", valueName), new XAttribute("type", data is int ? "int" : "string"), data));
+            Directory.CreateDirectory(KeyFolder(key));
+            File.WriteAllText(Path.Combine(KeyFolder(key), "values.xml"), values.ToString());
         }
 
         public void Dispose()
