@@ -34,8 +34,8 @@ namespace Export_System_Information
         static string Platform = "";
 
         static string DisplayResdution;
-        static string TaskBarHide;
-        static string TaskBarOnTop;
+        static string TaskBarHide = "";
+        static string TaskBarOnTop = "";
         static string LAN1DHCP = "ON";
         static string LAN1Ip = "";
         static string LAN1mask = "";
@@ -47,10 +47,10 @@ namespace Export_System_Information
         static string LAN2Gateway = "";
         static string LAN2DNS = "";
         static string HTTPDocumentRootDirectory = "";
-        static string FTPservice;
-        static string FTPAllowAnonymous;
-        static string FTPAllowAnonymousUpload;
-        static string FTPDownloadDirectory;
+        static string FTPservice = "";
+        static string FTPAllowAnonymous = "";
+        static string FTPAllowAnonymousUpload = "";
+        static string FTPDownloadDirectory = "";
 
         static string[] program = new string[10];
 
@@ -792,8 +792,9 @@ namespace Export_System_Information
                     //ScreenSetting
                     System.Console.WriteLine(DisplayResdution);
                     string tempstr = HardwareID();
-                    // UInt32.Parse throws if DisplayResdution is missing or not numeric.
-                    FormMain.SetReg(@"HKEY_LOCAL_MACHINE\System\GDI\Drivers\resolution", UInt32.Parse(DisplayResdution));
+                    // A missing DisplayResdution is not written. UInt32.Parse throws if it is not numeric.
+                    if (DisplayResdution != null)
+                    { FormMain.SetReg(@"HKEY_LOCAL_MACHINE\System\GDI\Drivers\resolution", UInt32.Parse(DisplayResdution)); }
 
                     System.Console.WriteLine(TaskBarHide);
                     // Any value containing "ON" turns the setting on. Everything else turns it
@@ -860,14 +861,15 @@ namespace Export_System_Information
                     for (int i = 0; i < 10; i++)
                     {
                         System.Console.WriteLine(program[i]);
-                        // Entries of four characters or fewer are skipped. Program n + 1 is
-                        // written as Launch(80 + n) and gets a Depend(81 + n) value.
-                        if (program[i].Length > 4)
+                        // Missing entries and those of four characters or fewer are skipped.
+                        // Program n + 1 is written as Launch(80 + n) and gets a Depend(80 + n) value.
+                        if (program[i] != null && program[i].Length > 4)
                         {
                             FormMain.SetReg(@"HKEY_LOCAL_MACHINE\init\Launch" + (80 + i).ToString(), program[i], 64);
 
                             Microsoft.Win32.RegistryKey HKey1 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"init", true);
-                            HKey1.SetValue(@"Depend" + (81 + i).ToString(), new Byte[] { 0x46, 0x00 }, Microsoft.Win32.RegistryValueKind.Binary);
+                            HKey1.SetValue(@"Depend" + (80 + i).ToString(), new Byte[] { 0x46, 0x00 }, Microsoft.Win32.RegistryValueKind.Binary);
+                            HKey1.Close();
                         }
                     }
 

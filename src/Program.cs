@@ -27,13 +27,13 @@ namespace Export_System_Information
         private static string LAN2DNS = "";
         private static string[] program = new string[10];
         private static string DisplayResdution;
-        private static string TaskBarHide;
-        private static string TaskBarOnTop;
-        private static string HTTPDocumentRootDirectory;
-        private static string FTPservice;
-        private static string FTPAllowAnonymous;
-        private static string FTPAllowAnonymousUpload;
-        private static string FTPDownloadDirectory;
+        private static string TaskBarHide = "";
+        private static string TaskBarOnTop = "";
+        private static string HTTPDocumentRootDirectory = "";
+        private static string FTPservice = "";
+        private static string FTPAllowAnonymous = "";
+        private static string FTPAllowAnonymousUpload = "";
+        private static string FTPDownloadDirectory = "";
 
         private static string[] SlotModule = new string[8];
         private static string SlotCount;
@@ -819,7 +819,8 @@ namespace Export_System_Information
                         }
                         Console.WriteLine(DisplayResdution);
                         HardwareID();
-                        RegOP.SetReg("HKEY_LOCAL_MACHINE\\System\\GDI\\Drivers\\resolution", UInt32.Parse(DisplayResdution));
+                        if (DisplayResdution != null)
+                            RegOP.SetReg("HKEY_LOCAL_MACHINE\\System\\GDI\\Drivers\\resolution", UInt32.Parse(DisplayResdution));
                         Console.WriteLine(TaskBarHide);
                         if (TaskBarHide.IndexOf(@"ON") != -1)
                         {
@@ -901,11 +902,12 @@ namespace Export_System_Information
                         for (int i1 = 0; i1 < 10; i1++)
                         {
                             Console.WriteLine(program[i1]);
-                            if (program[i1].Length > 4)
+                            if (program[i1] != null && program[i1].Length > 4)
                             {
                                 RegOP.SetReg("HKEY_LOCAL_MACHINE\\init\\Launch" + (80 + i1).ToString(), program[i1], 64);
                                 RegistryKey regkey1 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("init", true);
-                                regkey1.SetValue("Depend" + (81 + i1).ToString(), new byte[2] { 0x46, 0x00 }, Microsoft.Win32.RegistryValueKind.Binary);   //82 => 0x46, 0x00
+                                regkey1.SetValue("Depend" + (80 + i1).ToString(), new byte[2] { 0x46, 0x00 }, Microsoft.Win32.RegistryValueKind.Binary);   //82 => 0x46, 0x00
+                                regkey1.Close();
                             }
                         }
 

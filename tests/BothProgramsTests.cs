@@ -100,7 +100,7 @@ namespace Export_System_Information.Tests
                 Assert.Null(device.Reg(@"HKLM\Comm\LAN2\Parms\TcpIp\EnableDHCP"));
                 Assert.Equal("1", device.Reg(@"HKLM\Comm\FTPD\IsEnabled"));
                 Assert.Equal(@"\System_Disk\App.exe", device.Reg(@"HKLM\init\Launch80"));
-                Assert.NotNull(device.Reg(@"HKLM\init\Depend81"));
+                Assert.NotNull(device.Reg(@"HKLM\init\Depend80"));
                 Assert.Null(device.Reg(@"HKLM\init\Launch81"));
                 Assert.Equal("1", device.Reg(@"HKLM\Explorer\ListStyle"));
                 Assert.Equal("200", device.Reg(@"HKCU\Software\Microsoft\Windows\CurrentVersion\Explorer\CmdBands\SHBand2\Width"));
@@ -112,6 +112,24 @@ namespace Export_System_Information.Tests
 
                 Assert.DoesNotContain("Start restore.", output);
                 Assert.False(Directory.Exists(device.KeyFolder(@"HKLM\Comm\LAN1")));
+            }
+        }
+
+        [Theory]
+        [InlineData("Export_System_Information.exe")]
+        [InlineData("Export_System_Information.2.exe")]
+        public void BackupWithKeysLeftOutIsRestored(string exe)
+        {
+            using (Device device = new Device())
+            {
+                device.WriteFile(@"Micro_SD\SysSetting.ini", "[AutinExecution]\nprogram1=\\System_Disk\\App.exe\n");
+
+                string output = device.Run(exe, "8015W:15", 0);
+
+                Assert.Null(device.Reg(@"HKLM\System\GDI\Drivers\resolution"));
+                Assert.Equal(@"\System_Disk\App.exe", device.Reg(@"HKLM\init\Launch80"));
+                Assert.Equal("1", device.Reg(@"HKLM\LANNOTRA\RegistryExitFlag"));
+                Assert.Contains("Reboot device", output);
             }
         }
 
