@@ -97,7 +97,7 @@ namespace Export_System_Information
             Program self = new Program();
             if (FindReg("HKEY_LOCAL_MACHINE\\HARDWARE\\MODULETYPE\\"))
             {
-                if (self.GetReg("HKEY_LOCAL_MACHINE\\HARDWARE\\MODULETYPE\\HWID", 64).Length > 4)
+                if (self.GetReg("HKEY_LOCAL_MACHINE\\HARDWARE\\MODULETYPE\\HWID", 64).Length > 5)
                 {
                     return self.GetReg("HKEY_LOCAL_MACHINE\\HARDWARE\\MODULETYPE\\HWID", 64).Substring(0, 6);
                 }

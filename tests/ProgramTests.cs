@@ -72,5 +72,19 @@ namespace Export_System_Information.Tests
                 Assert.Null(device.Reg(@"HKCR\.doc\Default"));
             }
         }
+
+        [Fact]
+        public void FiveCharacterHardwareIdIsReadWhole()
+        {
+            using (Device device = new Device())
+            {
+                device.SetReg(@"HKLM\HARDWARE\MODULETYPE\HWID", "WP800");
+                device.WriteFile(@"Micro_SD\SysSetting.ini", Device.Backup);
+
+                device.Run(Exe, "8017:17", 0);
+
+                Assert.Equal("1", device.Reg(@"HKLM\LANNOTRA\RegistryExitFlag"));
+            }
+        }
     }
 }
