@@ -312,6 +312,7 @@ namespace Export_System_Information
             {
                 RegistryKey subKey = Hkml.OpenSubKey(@"Drivers\Active\" + keys[i - 1]);
                 String keyName = (String)subKey.GetValue(@"Name");
+                subKey.Close();
 
                 if (keyName != null)
                 {
@@ -320,7 +321,6 @@ namespace Export_System_Information
                         return true;
                     }
                 }
-                subKey.Close();
 
             }
             return false;
@@ -591,11 +591,10 @@ namespace Export_System_Information
                                 break;
                         }
                     }
+                    subkey.Close();
                 }
             }
 
-            // Only the last subkey opened in the loop is closed here.
-            subkey.Close();
             subkey1.Close();
         }
 

@@ -222,11 +222,10 @@ namespace Export_System_Information
                 RegistryKey DeviceKey = LocalMachine.OpenSubKey("Drivers\\Active\\" + ActiveKeys[i - 1]);
 
                 string Name = (string)DeviceKey.GetValue("Name");
+                DeviceKey.Close();
 
                 if (Name != null && Name.IndexOf("WAV1") != -1)
                     return true;
-
-                DeviceKey.Close();
             }
 
             return false;
@@ -598,10 +597,9 @@ namespace Export_System_Information
                                 break;
                         }
                     }
-
+                    registry_1.Close();
                 }
             }
-            registry_1.Close();
             RegAll.Close();
             return;
         }
