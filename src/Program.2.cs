@@ -471,9 +471,9 @@ namespace Export_System_Information
                     {
                         string str = "";
 
-                        // In this mode the slot number is i * 2 + (j + 3) / 4, so j 1..4 gives i *
-                        // 2 + 1 and j 5..8 gives i * 2 + 2.
-                        int mod_num = PACNET.Sys.GetModuleName(  (Byte)(i * 2 + (j + 3) / 4), ref str);
+                        // As in the COM modes, the slot number is i * 2 + (j - 1) / 4, so j 1..4 gives
+                        // i * 2 and j 5..8 gives i * 2 + 1.
+                        int mod_num = PACNET.Sys.GetModuleName(  (Byte)(i * 2 + (j - 1) / 4), ref str);
 
                         // Maps j 1..8 onto 1..4, the key's position within its slot.
                         int eh = (j > 4) ? (j - 4 ) : j;
@@ -568,7 +568,7 @@ namespace Export_System_Information
                                         {
                                             System.Console.WriteLine("222222");
 
-                                            if (subkey.GetValue("Index", "") == null)
+                                            if (subkey.GetValue("Index") == null)
                                             {
                                                 System.Console.WriteLine("3333");
                                                 subkey.SetValue("Index", iStartIndex++, RegistryValueKind.DWord);

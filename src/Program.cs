@@ -491,7 +491,7 @@ namespace Export_System_Information
                     else if (iType == ciType_MSxn_seq)
                     {
                         // 序號
-                        iParityBitsNo = iModuleSlotNo * 2 + ((iModuleSubNo + 3) / 4);
+                        iParityBitsNo = iModuleSlotNo * 2 + ((iModuleSubNo - 1) / 4);
 
                         SlotModuleType = PACNET.Sys.GetModuleName((byte)iParityBitsNo, ref CPnam);
 
@@ -571,7 +571,7 @@ namespace Export_System_Information
                                         if (iStartIndex < iNext)
                                         {
                                             Console.WriteLine("222222");
-                                            if (registry_1.GetValue("Index", "") == null)
+                                            if (registry_1.GetValue("Index") == null)
                                             {
                                                 Console.WriteLine("3333");
                                                 registry_1.SetValue("Index", iStartIndex++, Microsoft.Win32.RegistryValueKind.DWord);
