@@ -848,7 +848,7 @@ namespace Export_System_Information
                             RegOP.SetReg("HKEY_LOCAL_MACHINE\\Comm\\LAN1\\Parms\\TcpIp\\EnableDHCP", 0);
                             RegOP.SetReg("HKEY_LOCAL_MACHINE\\Comm\\LAN1\\Parms\\TcpIp\\IpAddress", LAN1Ip, LAN1Ip.Length);
                             RegOP.SetReg("HKEY_LOCAL_MACHINE\\Comm\\LAN1\\Parms\\TcpIp\\Subnetmask", LAN1mask, LAN1mask.Length);
-                            RegOP.SetReg("HKEY_LOCAL_MACHINE\\Comm\\LAN1\\Parms\\TcpIp\\DefaultGateway", LAN1Gateway, LAN1mask.Length);
+                            RegOP.SetReg("HKEY_LOCAL_MACHINE\\Comm\\LAN1\\Parms\\TcpIp\\DefaultGateway", LAN1Gateway, LAN1Gateway.Length);
                             RegOP.SetReg("HKEY_LOCAL_MACHINE\\Comm\\LAN1\\Parms\\TcpIp\\DNS", LAN1DNS, LAN1DNS.Length);
                         }
 
