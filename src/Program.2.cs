@@ -675,7 +675,7 @@ namespace Export_System_Information
             // The BuiltOut entries are rewritten in COM slot mode from index 30 only if at least
             // one slot's driver entry was found stale.
             if (flag > 0)
-                FormMain.RegComPortInfo(1, 30);
+                FormMain.RegComPortInfo(ciType_COMx_slot, 30);
 
             System.Threading.Thread.Sleep(10);
             // The port driver tool is started from the folder this program runs from, after any

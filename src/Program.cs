@@ -75,7 +75,7 @@ namespace Export_System_Information
 
             for (int mSlot = 0; mSlot < 8; mSlot++)
             {
-                textBoxS[mSlot] = (string)" ";
+                textBoxS[mSlot] = " ";
 
                 string qStr_modulename = new string(' ', 30);
                 PACNET.Sys.GetModuleName((byte)mSlot, ref qStr_modulename);   //read Slot n
@@ -163,7 +163,7 @@ namespace Export_System_Information
                         finally
                         {
                             if (httpKey != null)
-                                ((IDisposable)httpKey).Dispose();
+                                httpKey.Dispose();
                         }
                     }
                 }
@@ -535,7 +535,7 @@ namespace Export_System_Information
 
                         // CPnam
                         cSlotNo = (byte)(iModuleSlotNo * 2 + (iModuleSubNo - 1) / 4);
-                        SlotModuleType = PACNET.Sys.GetModuleName((byte)cSlotNo, ref CPnam);
+                        SlotModuleType = PACNET.Sys.GetModuleName(cSlotNo, ref CPnam);
                         int iTmpModuleSubNo = (iModuleSubNo > 4 ? iModuleSubNo - 4 : iModuleSubNo);
                         registry_1.SetValue("IoBase", iIOconfiguration[cSlotNo] + (32 + (iTmpModuleSubNo - 1) * 16) * 2, Microsoft.Win32.RegistryValueKind.DWord);
 
@@ -744,7 +744,7 @@ namespace Export_System_Information
             if (iCOMDriverLoadIndex > 0)
             {
                 //31-38
-                RegOP.RegComPortInfo((int)ciType_COMx_slot, 30);
+                RegOP.RegComPortInfo(ciType_COMx_slot, 30);
             }
 
             Thread.Sleep(10);
@@ -780,7 +780,7 @@ namespace Export_System_Information
                         iPortNumberValue = RegOP.GetReg(sRegInfo[i]);
                     }
                 }
-                uint iPortNumberValue1 = (RegOP.GetReg(sKeyName2));
+                uint iPortNumberValue1 = RegOP.GetReg(sKeyName2);
                 if (iPortNumberValue1 != iPortNumberValue)
                 {
                     RegOP.SetReg(sKeyName2, iPortNumberValue);
