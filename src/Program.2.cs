@@ -476,14 +476,14 @@ namespace Export_System_Information
                         int mod_num = PACNET.Sys.GetModuleName(  (Byte)(i * 2 + (j - 1) / 4), ref str);
 
                         // Maps j 1..8 onto 1..4, the key's position within its slot.
-                        int eh = (j > 4) ? (j - 4 ) : j;
+                        int subNo = (j > 4) ? (j - 4 ) : j;
 
                         // Splits a running port number into a prefix position and a 1-based Index
                         // within it. For example, 10 gives slot 1 (MSB) and port 3.
                         int slot = (iStartIndex /8) ;
                         int port = (iStartIndex % 8) + 1;
-                        int lts_slot =(MS1_max /8) ;
-                        int lts_port = (MS1_max % 8) + 1; ;
+                        int max_slot =(MS1_max /8) ;
+                        int max_port = (MS1_max % 8) + 1; ;
 
                         switch (mod_num)
                         {
@@ -492,18 +492,18 @@ namespace Export_System_Information
                                 // The first key of a slot takes the next index counting up from
                                 // iStartIndex. The other keys take indexes counting down from
                                 // MS1_max.
-                                if (eh <= 1)
+                                if (subNo <= 1)
                                 {
                                     subkey.SetValue("Prefix", strPrefix[slot]);
                                     subkey.SetValue("Dll", strPrefix[slot] + ".Dll");
                                     subkey.SetValue("Index", port, RegistryValueKind.DWord);
                                     iStartIndex++;
                                 }
-                                else if (eh > 1)
+                                else if (subNo > 1)
                                 {
-                                    subkey.SetValue("Prefix", strPrefix[lts_slot]);
-                                    subkey.SetValue("Dll", strPrefix[lts_slot] + ".Dll");
-                                    subkey.SetValue("Index", lts_port, RegistryValueKind.DWord);
+                                    subkey.SetValue("Prefix", strPrefix[max_slot]);
+                                    subkey.SetValue("Dll", strPrefix[max_slot] + ".Dll");
+                                    subkey.SetValue("Index", max_port, RegistryValueKind.DWord);
                                     MS1_max--;
                                 }
                                 break;
@@ -519,14 +519,14 @@ namespace Export_System_Information
                         // Here j 1..4 gives slot i * 2 and j 5..8 gives slot i * 2 + 1. For
                         // example, MSB5 (i 1, j 5) is slot 3, which matches the MSB5 check for
                         // SlotS[3] in Main.
-                        byte port = (Byte)(i * 2 + (j - 1) / 4);//for MS1 port num calcul
-                        int mod_num = PACNET.Sys.GetModuleName(port, ref str);
-                        int eh = (j > 4) ? (j - 4) : j;
+                        byte slotNo = (Byte)(i * 2 + (j - 1) / 4);
+                        int mod_num = PACNET.Sys.GetModuleName(slotNo, ref str);
+                        int subNo = (j > 4) ? (j - 4) : j;
 
                         // Each slot's base address is followed by four 16-byte channels starting
-                        // at offset 32, and the sum is doubled. Slot 0, eh 1 gives 0x1000 + 32 * 2
-                        // = 0x1040. Slot 0, eh 4 gives 0x1000 + 80 * 2 = 0x10A0.
-                        subkey.SetValue("IoBase", dwBases[port % 8] + (32 + (eh - 1) * 16) * 2, RegistryValueKind.DWord);
+                        // at offset 32, and the sum is doubled. Slot 0, subNo 1 gives 0x1000 + 32 * 2
+                        // = 0x1040. Slot 0, subNo 4 gives 0x1000 + 80 * 2 = 0x10A0.
+                        subkey.SetValue("IoBase", dwBases[slotNo % 8] + (32 + (subNo - 1) * 16) * 2, RegistryValueKind.DWord);
 
                         // Module numbers 15 and 18 are the ones that Main detects as "015"/"018"
                         // in the slot name. Keys for any other module keep only Prefix and IoBase.
@@ -534,7 +534,7 @@ namespace Export_System_Information
                         {
                             case 15:
                             case 18:
-                                if (eh <= 1)
+                                if (subNo <= 1)
                                 {
                                     if (ciType_COMx_slot == iType)
                                     {
@@ -547,9 +547,9 @@ namespace Export_System_Information
 
                                             // An Index that already holds only digits is kept, so
                                             // port numbers stay the same across boots. A missing
-                                            // or non-numeric Index is replaced with index + port.
+                                            // or non-numeric Index is replaced with index + slotNo.
                                             if( subkey.GetValue("Index" , "error" ) == "error" || (System.Text.RegularExpressions.Regex.IsMatch( subkey.GetValue("Index" , "" ).ToString()  , "^[0-9]+$" ) != true ) )
-                                            { subkey.SetValue("Index", index + port , RegistryValueKind.DWord); }
+                                            { subkey.SetValue("Index", index + slotNo , RegistryValueKind.DWord); }
                                         }
                                         else
                                         {

@@ -456,44 +456,44 @@ namespace Export_System_Information
                                         0x8000
                                     };
 
-            string[] CPnum = { "MSA", "MSB", "MSC", "MSD" };
+            string[] sPrefix = { "MSA", "MSB", "MSC", "MSD" };
 
             string KeyName = "Drivers\\BuiltOut";
             RegistryKey RegAll = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(KeyName);
             RegistryKey registry_1 = null;
 
-            int iInterruptNumber = iStartIndex + 31;
+            int iMaxIndex = iStartIndex + 31;
             int iEnd = iStartIndex + 16;
             int iNext = iStartIndex + 20;
 
             int iModuleSlotNo;
             int iModuleSubNo;
-            int iParityBitsNo;
-            string CPnam = "";//CPnam[Count]
+            int iSlotNo;
+            string sModuleName = "";
             byte cSlotNo = 0;
             int SlotModuleType = 0;
             int iModuleSubNo_new;
             int iSerialPortNo;//串列序號, 每四個 COM port 為同一個 MSxn
             int iSerialSubNo;
 
-            for (iModuleSlotNo = 0; iModuleSlotNo < CPnum.Length; iModuleSlotNo++)
+            for (iModuleSlotNo = 0; iModuleSlotNo < sPrefix.Length; iModuleSlotNo++)
             {
                 for (iModuleSubNo = 1; iModuleSubNo <= 8; iModuleSubNo++)
                 {
-                    registry_1 = RegAll.CreateSubKey(CPnum[iModuleSlotNo] + iModuleSubNo);
+                    registry_1 = RegAll.CreateSubKey(sPrefix[iModuleSlotNo] + iModuleSubNo);
 
                     if (iType == ciType_MSxn_slot)
                     {
-                        registry_1.SetValue("Prefix", CPnum[iModuleSlotNo]);
-                        registry_1.SetValue("Dll", CPnum[iModuleSlotNo] + ".Dll");
+                        registry_1.SetValue("Prefix", sPrefix[iModuleSlotNo]);
+                        registry_1.SetValue("Dll", sPrefix[iModuleSlotNo] + ".Dll");
                         registry_1.SetValue("Index", iModuleSubNo, Microsoft.Win32.RegistryValueKind.DWord);
                     }
                     else if (iType == ciType_MSxn_seq)
                     {
                         // 序號
-                        iParityBitsNo = iModuleSlotNo * 2 + ((iModuleSubNo - 1) / 4);
+                        iSlotNo = iModuleSlotNo * 2 + ((iModuleSubNo - 1) / 4);
 
-                        SlotModuleType = PACNET.Sys.GetModuleName((byte)iParityBitsNo, ref CPnam);
+                        SlotModuleType = PACNET.Sys.GetModuleName((byte)iSlotNo, ref sModuleName);
 
                         // 子號
                         iModuleSubNo_new = (iModuleSubNo > 4 ? iModuleSubNo - 4 : iModuleSubNo);
@@ -503,8 +503,8 @@ namespace Export_System_Information
                         iSerialSubNo = iStartIndex % 8 + 1;
 
                         // 算 MSxn, 由大排到小
-                        int MSxn_Slot_ROL = iInterruptNumber / 8;
-                        int MSxn_Sub_ROL = iInterruptNumber % 8 + 1;
+                        int MSxn_Slot_ROL = iMaxIndex / 8;
+                        int MSxn_Sub_ROL = iMaxIndex % 8 + 1;
 
                         // Open only if the module is a multi-serial board
                         switch (SlotModuleType)
@@ -513,29 +513,27 @@ namespace Export_System_Information
                             case 18:
                                 if (iModuleSubNo_new <= 1)
                                 {
-                                    registry_1.SetValue("Prefix", CPnum[iSerialPortNo]);
-                                    registry_1.SetValue("Dll", CPnum[iSerialPortNo] + ".Dll");
+                                    registry_1.SetValue("Prefix", sPrefix[iSerialPortNo]);
+                                    registry_1.SetValue("Dll", sPrefix[iSerialPortNo] + ".Dll");
                                     registry_1.SetValue("Index", iSerialSubNo, Microsoft.Win32.RegistryValueKind.DWord);
                                     iStartIndex++;
                                 }
                                 else
                                 {
-                                    registry_1.SetValue("Prefix", CPnum[MSxn_Slot_ROL]);
-                                    registry_1.SetValue("Dll", CPnum[MSxn_Slot_ROL] + ".Dll");
+                                    registry_1.SetValue("Prefix", sPrefix[MSxn_Slot_ROL]);
+                                    registry_1.SetValue("Dll", sPrefix[MSxn_Slot_ROL] + ".Dll");
                                     registry_1.SetValue("Index", MSxn_Sub_ROL, Microsoft.Win32.RegistryValueKind.DWord);
-                                    iInterruptNumber--;
+                                    iMaxIndex--;
                                 }
                                 break;
                         }
                     }
                     else
                     {  //ciType_COM1, ciType_COM2, ciType_COM3, ciType_COM4
-                        string prefix_name = "COM";
-                        registry_1.SetValue("Prefix", prefix_name);
+                        registry_1.SetValue("Prefix", "COM");
 
-                        // CPnam
                         cSlotNo = (byte)(iModuleSlotNo * 2 + (iModuleSubNo - 1) / 4);
-                        SlotModuleType = PACNET.Sys.GetModuleName(cSlotNo, ref CPnam);
+                        SlotModuleType = PACNET.Sys.GetModuleName(cSlotNo, ref sModuleName);
                         int iTmpModuleSubNo = (iModuleSubNo > 4 ? iModuleSubNo - 4 : iModuleSubNo);
                         registry_1.SetValue("IoBase", iIOconfiguration[cSlotNo] + (32 + (iTmpModuleSubNo - 1) * 16) * 2, Microsoft.Win32.RegistryValueKind.DWord);
 
@@ -601,7 +599,6 @@ namespace Export_System_Information
                 }
             }
             RegAll.Close();
-            return;
         }
 
         private static void SetStopRegAutoSave()
