@@ -148,12 +148,12 @@ namespace Export_System_Information
                     }
                     if (rKey != null)
                     {
-                        RegistryKey httpKey = rKey.OpenSubKey(subKeyName, false);
+                        RegistryKey subKey = rKey.OpenSubKey(subKeyName, false);
                         try
                         {
-                            if (httpKey != null)
+                            if (subKey != null)
                             {
-                                object tempVal = httpKey.GetValue(tagName);
+                                object tempVal = subKey.GetValue(tagName);
                                 if (tempVal != null)
                                 {
                                     PreReturnVal = tempVal.ToString();
@@ -162,8 +162,8 @@ namespace Export_System_Information
                         }
                         finally
                         {
-                            if (httpKey != null)
-                                httpKey.Dispose();
+                            if (subKey != null)
+                                subKey.Dispose();
                         }
                     }
                 }
@@ -187,20 +187,20 @@ namespace Export_System_Information
 
         public string moduletype()
         {
-            int x = PACNET.Sys.GetSlotCount();
-            string OrianteHW = HardwareID();
-            msg1 = OrianteHW;
-            if (OrianteHW.Length >= 6)
+            int slotcount = PACNET.Sys.GetSlotCount();
+            string hwid = HardwareID();
+            msg1 = hwid;
+            if (hwid.Length >= 6)
             {
-                if (OrianteHW.IndexOf("WP8000", 0, 6) == 0 || OrianteHW.IndexOf("WP9000", 0, 6) == 0)
+                if (hwid.IndexOf("WP8000", 0, 6) == 0 || hwid.IndexOf("WP9000", 0, 6) == 0)
                 {
-                    if (OrianteHW.IndexOf("WP8000", 0, 6) == 0)
+                    if (hwid.IndexOf("WP8000", 0, 6) == 0)
                     {
-                        msg1 = "WP-8" + x + "2x";
+                        msg1 = "WP-8" + slotcount + "2x";
                     }
-                    else if (OrianteHW.IndexOf("WP9000", 0, 6) == 0)
+                    else if (hwid.IndexOf("WP9000", 0, 6) == 0)
                     {
-                        msg1 = "WP-9" + x + "2x";
+                        msg1 = "WP-9" + slotcount + "2x";
                     }
                 }
             }
