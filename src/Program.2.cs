@@ -72,10 +72,10 @@ namespace Export_System_Information
         /// <summary>
         /// Reads slot.
         /// </summary>
-        public void ReadSlot(string[] textBoxS)
+        public void ReadSlot(string[] ModuleNames)
         {
-            string AA_infoINI = "\\windows\\slotmodule.ini";
-            TIniFile AA_ModuleINI = new TIniFile(AA_infoINI);
+            string modulename_ini = "\\windows\\slotmodule.ini";
+            TIniFile modulename = new TIniFile(modulename_ini);
 
             IntPtr hCom;
 
@@ -89,30 +89,24 @@ namespace Export_System_Information
                 {
                     // Every entry starts as a single space rather than null, so Main can call
                     // IndexOf on all eight entries even for empty slots.
-                    textBoxS[i] = " ";
+                    ModuleNames[i] = " ";
                     string str = new string(' ', 30);
                     int sts = Sys.GetModuleName(Convert.ToByte(i), ref str);
                     // 0xff from GetModuleName means the name is not known locally. Any other
                     // positive value means str already holds the name.
                     if (sts == 0xff)
                     {
-                        byte[] byteArray = new byte[32];
-                        textBoxS[i] = AA_ModuleINI.ReadString("Slot", "slot" + i.ToString(), "");
-
-                        for (int j = 0; j < 32; j++)
-                        {
-                            byteArray[j] = 0;
-                        }
+                        ModuleNames[i] = modulename.ReadString("Slot", "slot" + i.ToString(), "");
                     }
                     else
                     {
                         if (sts > 0)
                         {
-                            textBoxS[i] = str;
+                            ModuleNames[i] = str;
                             // The existing key is deleted before it is rewritten, so the cache
                             // holds the latest name for the slot.
-                            AA_ModuleINI.DeleteKey("Slot", "slot" + i.ToString());
-                            AA_ModuleINI.WriteString("Slot", "slot" + i.ToString(), textBoxS[i]);
+                            modulename.DeleteKey("Slot", "slot" + i.ToString());
+                            modulename.WriteString("Slot", "slot" + i.ToString(), ModuleNames[i]);
 
                             str = " ";
                         }
@@ -126,15 +120,15 @@ namespace Export_System_Information
             {
                 // With the UART open the cache is rebuilt from scratch: the Slot section is
                 // emptied first, so a slot that is now empty leaves no stale name behind.
-                if (File.Exists(AA_infoINI) == true)
+                if (File.Exists(modulename_ini) == true)
                 {
-                    AA_ModuleINI.WriteString("Slot", "", "");     //Delete section 
-                    AA_ModuleINI.EraseSection("Slot");            //Make sure Section is space
+                    modulename.WriteString("Slot", "", "");     //Delete section 
+                    modulename.EraseSection("Slot");            //Make sure Section is space
                 }
 
                 for (int i = 0; i < 8; i++)
                 {
-                    textBoxS[i] = " ";
+                    ModuleNames[i] = " ";
                     string str = new string(' ', 30);
                     int sts = Sys.GetModuleName(Convert.ToByte(i), ref str);
                     if (sts == 0xff)
@@ -147,8 +141,8 @@ namespace Export_System_Information
                         string ModuleName = MISC.WideString(byteArray);
                         // The first three characters of the reply come before the module name and
                         // are dropped from both the displayed name and the cached one.
-                        textBoxS[i] = ModuleName.Substring(3);
-                        AA_ModuleINI.WriteString("Slot", "slot" + i.ToString(), ModuleName.Substring(3) );
+                        ModuleNames[i] = ModuleName.Substring(3);
+                        modulename.WriteString("Slot", "slot" + i.ToString(), ModuleName.Substring(3) );
 
                         for (int j = 0; j < 32; j++)
                         {
@@ -159,8 +153,8 @@ namespace Export_System_Information
                     {
                         if (sts > 0)
                         {
-                            textBoxS[i] = str;
-                            AA_ModuleINI.WriteString("Slot", "slot" + i.ToString(), textBoxS[i]);
+                            ModuleNames[i] = str;
+                            modulename.WriteString("Slot", "slot" + i.ToString(), ModuleNames[i]);
 
                             str = " ";
                         }
@@ -171,7 +165,7 @@ namespace Export_System_Information
             }
 
 
-            AA_ModuleINI.Close();
+            modulename.Close();
         }
 
         /// <summary>

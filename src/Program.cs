@@ -66,22 +66,20 @@ namespace Export_System_Information
         static extern uint GetModuleFileName(IntPtr hModule,
            System.Text.StringBuilder lpFileName, int nSize);
 
-        public void ReadSlot(string[] textBoxS)
+        public void ReadSlot(string[] ModuleNames)
         {
             string modulename_ini = @"\system_disk\slotmodule.ini";
             TIniFile modulename = new TIniFile(modulename_ini);
 
-            Program temp_dSaveInfo = new Program();//if you think ".ini" is not safe,change to "SetReg"
-
             for (int mSlot = 0; mSlot < 8; mSlot++)
             {
-                textBoxS[mSlot] = " ";
+                ModuleNames[mSlot] = " ";
 
                 string qStr_modulename = new string(' ', 30);
                 PACNET.Sys.GetModuleName((byte)mSlot, ref qStr_modulename);   //read Slot n
-                textBoxS[mSlot] = qStr_modulename;
+                ModuleNames[mSlot] = qStr_modulename;
 
-                modulename.WriteString("Slot", "slot" + mSlot.ToString(), textBoxS[mSlot]);           //write to ini
+                modulename.WriteString("Slot", "slot" + mSlot.ToString(), ModuleNames[mSlot]);           //write to ini
                 qStr_modulename = " ";//empty the cache
 
             }
