@@ -213,9 +213,7 @@ namespace Export_System_Information
         /// <returns></returns>
         private uint GetReg(string KeyName)
         {
-            uint assignInt = 0;
-            assignInt = PAC_Reg.RegGetDWORD(KeyName);
-            return assignInt;
+            return PAC_Reg.RegGetDWORD(KeyName);
         }
 
         /// <summary>
@@ -411,7 +409,7 @@ namespace Export_System_Information
                 if ((getIni = Ini.ReadString("TheModuleOnSlot", "SlotComPorName", "false")) != "false") { SlotComPorName = getIni; }
                 for (int i = 0; i < (Convert.ToInt32(SlotCount)); i++)
                 {
-                    if ((getIni = Ini.ReadString("TheModuleOnSlot", "Slot" + i.ToString() + "_ComPorNumber", "false")) != "false") { try { SlotComPortNumber[i] = Convert.ToInt32(getIni); } catch (Exception exp) { SlotComPortNumber[i] = 0; } }
+                    if ((getIni = Ini.ReadString("TheModuleOnSlot", "Slot" + i.ToString() + "_ComPorNumber", "false")) != "false") { try { SlotComPortNumber[i] = Convert.ToInt32(getIni); } catch (Exception) { SlotComPortNumber[i] = 0; } }
                 }
             }
         }
@@ -601,7 +599,6 @@ namespace Export_System_Information
 
             string[] SlotS = new string[8];
             int flag = 0;
-            string str = new string(' ', 30);
 
             // Get slot 's count
             cnt = Sys.GetSlotCount();
@@ -775,7 +772,7 @@ namespace Export_System_Information
                         // values were loaded before the failure.
                         MoreBackupDataInformation_Load("Micro_SD\\SysSetting.ini");
                     }
-                    catch (Exception exp)
+                    catch (Exception)
                     { 
                         System.Console.WriteLine("Micro_SD\\SysSetting.ini has been edited by the user.");
                     }
@@ -784,7 +781,7 @@ namespace Export_System_Information
                     //Restore 
                     //ScreenSetting
                     System.Console.WriteLine(DisplayResdution);
-                    string tempstr = HardwareID();
+                    HardwareID();
                     // A missing DisplayResdution is not written. UInt32.Parse throws if it is not numeric.
                     if (DisplayResdution != null)
                     { FormMain.SetReg(@"HKEY_LOCAL_MACHINE\System\GDI\Drivers\resolution", UInt32.Parse(DisplayResdution)); }

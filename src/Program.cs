@@ -117,9 +117,7 @@ namespace Export_System_Information
 
         private uint GetReg(string KeyName)
         {
-            uint PreReturnVal = 0;
-            PreReturnVal = PACNET.PAC_Reg.RegGetDWORD(KeyName);
-            return PreReturnVal;
+            return PACNET.PAC_Reg.RegGetDWORD(KeyName);
         }
 
         public string GetReg(string KeyName, int Length)
