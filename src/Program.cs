@@ -462,7 +462,7 @@ namespace Export_System_Information
             int iEnd = iStartIndex + 16;
             int iNext = iStartIndex + 20;
 
-            int iModuleSlotNo;
+            int iPrefixNo;
             int iModuleSubNo;
             int iSlotNo;
             string sModuleName = "";
@@ -472,22 +472,22 @@ namespace Export_System_Information
             int iSerialPortNo;//串列序號, 每四個 COM port 為同一個 MSxn
             int iSerialSubNo;
 
-            for (iModuleSlotNo = 0; iModuleSlotNo < sPrefix.Length; iModuleSlotNo++)
+            for (iPrefixNo = 0; iPrefixNo < sPrefix.Length; iPrefixNo++)
             {
                 for (iModuleSubNo = 1; iModuleSubNo <= 8; iModuleSubNo++)
                 {
-                    registry_1 = RegAll.CreateSubKey(sPrefix[iModuleSlotNo] + iModuleSubNo);
+                    registry_1 = RegAll.CreateSubKey(sPrefix[iPrefixNo] + iModuleSubNo);
 
                     if (iType == ciType_MSxn_slot)
                     {
-                        registry_1.SetValue("Prefix", sPrefix[iModuleSlotNo]);
-                        registry_1.SetValue("Dll", sPrefix[iModuleSlotNo] + ".Dll");
+                        registry_1.SetValue("Prefix", sPrefix[iPrefixNo]);
+                        registry_1.SetValue("Dll", sPrefix[iPrefixNo] + ".Dll");
                         registry_1.SetValue("Index", iModuleSubNo, Microsoft.Win32.RegistryValueKind.DWord);
                     }
                     else if (iType == ciType_MSxn_seq)
                     {
                         // 序號
-                        iSlotNo = iModuleSlotNo * 2 + ((iModuleSubNo - 1) / 4);
+                        iSlotNo = iPrefixNo * 2 + ((iModuleSubNo - 1) / 4);
 
                         SlotModuleType = PACNET.Sys.GetModuleName((byte)iSlotNo, ref sModuleName);
 
@@ -528,7 +528,7 @@ namespace Export_System_Information
                     {  //ciType_COM1, ciType_COM2, ciType_COM3, ciType_COM4
                         registry_1.SetValue("Prefix", "COM");
 
-                        cSlotNo = (byte)(iModuleSlotNo * 2 + (iModuleSubNo - 1) / 4);
+                        cSlotNo = (byte)(iPrefixNo * 2 + (iModuleSubNo - 1) / 4);
                         SlotModuleType = PACNET.Sys.GetModuleName(cSlotNo, ref sModuleName);
                         int iTmpModuleSubNo = (iModuleSubNo > 4 ? iModuleSubNo - 4 : iModuleSubNo);
                         registry_1.SetValue("IoBase", iIOconfiguration[cSlotNo] + (32 + (iTmpModuleSubNo - 1) * 16) * 2, Microsoft.Win32.RegistryValueKind.DWord);
@@ -662,7 +662,7 @@ namespace Export_System_Information
         {
             Program RegOP = new Program();
             int i;
-            int iCOMDriverLoadIndex = 0; // 計算需要重新 Load COM Driver 的個數
+            int iCOMDriverLoadCount = 0; // 計算需要重新 Load COM Driver 的個數
             string[] SlotBuf = { "", "", "", "", "", "", "", "" };
             bool[] slot_flag = new bool[8];
 
@@ -728,13 +728,13 @@ namespace Export_System_Information
                     string str_dll_info_buf = RegOP.GetReg(sBuiltOut[i], 128);
                     if (str_dll_info_buf.IndexOf("16550") < 0)
                     {
-                        iCOMDriverLoadIndex++;
+                        iCOMDriverLoadCount++;
                     }
                 }
             }
 
 
-            if (iCOMDriverLoadIndex > 0)
+            if (iCOMDriverLoadCount > 0)
             {
                 //31-38
                 RegOP.RegComPortInfo(ciType_COMx_slot, 30);
